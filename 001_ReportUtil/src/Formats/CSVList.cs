@@ -177,13 +177,13 @@ namespace ReportUtil.Formats
             }
 
             // The header is written by hand below, so Sep's automatic header is turned off. Only
-            // the first character of Separator is used.
+            // the first character of Separator is used; the text writer sets encoding and line break.
             using var writer = Sep.Writer(o => o with
             {
                 Escape = true,
                 WriteHeader = false,
                 Sep = Sep.New(Separator[0]),
-            }).To(outStream);
+            }).To(new StreamWriter(outStream, FileEncoding) { NewLine = LineBreak });
 
             // Read after all Resolve calls, so it includes every column added while building the
             // mappings.
@@ -202,7 +202,7 @@ namespace ReportUtil.Formats
             }
             else
             {
-                Columns.Initialize([], duplicates: false, metadataWarning: MetadataWarning);
+                Columns.Initialize([], null, false, MetadataWarning);
             }
 
             // Previous rows keep their original column positions. Rows shorter than the header are
@@ -723,7 +723,7 @@ namespace ReportUtil.Formats
 
             if (entry.ReportedFileName is not null)
                 report.AddCell(
-                    "File name",
+                    "File Name",
                     entry.ModelFile,
                     entry.ReportedFileName
                 );

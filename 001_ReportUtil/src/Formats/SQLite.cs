@@ -1701,22 +1701,22 @@ public sealed class SQLite : AbsReportFormat
 	{
 		if (entry.NumFirstLevelInstances is not null)
 		{
-			using SqliteCommand cmd = commands.ReportFamilyTableNumFirstLevelInstancesCommand(rowId, (int)entry.NumFirstLevelInstances);
+			using SqliteCommand cmd = commands.ReportFamilyTableNumFirstLevelInstancesCommand(rowId, (uint)entry.NumFirstLevelInstances);
 			cmd.ExecuteNonQuery();
 		}
 		if (entry.TotalNumInstances is not null)
 		{
-			using SqliteCommand cmd = commands.ReportFamilyTableTotalNumInstancesCommand(rowId, (int)entry.TotalNumInstances);
+			using SqliteCommand cmd = commands.ReportFamilyTableTotalNumInstancesCommand(rowId, (uint)entry.TotalNumInstances);
 			cmd.ExecuteNonQuery();
 		}
 		if (entry.NumLockedInstances is not null)
 		{
-			using SqliteCommand cmd = commands.ReportFamilyTableNumLockedInstancesCommand(rowId, (int)entry.NumLockedInstances);
+			using SqliteCommand cmd = commands.ReportFamilyTableNumLockedInstancesCommand(rowId, (uint)entry.NumLockedInstances);
 			cmd.ExecuteNonQuery();
 		}
 		if (entry.NumUnregenInstances is not null)
 		{
-			using SqliteCommand cmd = commands.ReportFamilyTableNumUnregenInstancesCommand(rowId, (int)entry.NumUnregenInstances);
+			using SqliteCommand cmd = commands.ReportFamilyTableNumUnregenInstancesCommand(rowId, (uint)entry.NumUnregenInstances);
 			cmd.ExecuteNonQuery();
 		}
 		if (entry.IsRecursive is not null)
@@ -1908,7 +1908,7 @@ public sealed class SQLite : AbsReportFormat
 			new SQLiteDatabase.UniquenessConstraint {ColumnName = "reference_type", ColumnValue = entry.ReferenceType ?? ""});
 		int parametersEntryId = target.parametersEntryId;
 
-		IFeaturePositionsReportCommands writers = this.database.FeaturePositionCommands;
+		IFeaturePositionReportCommands writers = this.database.FeaturePositionCommands;
 
 		using SqliteCommand cmd = writers.ReportFeaturePositionCommand(parametersEntryId, entry);
 		cmd.ExecuteNonQuery();

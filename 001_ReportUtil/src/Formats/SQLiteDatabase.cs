@@ -141,12 +141,13 @@ public sealed class SQLiteDatabase : IDisposable
     }
 
     /// <summary>
-    /// Records the current Windows account name as the user who started the run. SQLite returns
-    /// integers as long, so any other result type is treated as an error.
+    /// Records the current Windows account name (the plain user name off Windows) as the user who
+    /// started the run. SQLite returns integers as long, so any other result type is treated as an error.
     /// </summary>
     public int CreateNewRunId()
     {
-        using var cmd = commands.CreateSessionCommand(WindowsIdentity.GetCurrent().Name);
+        using var cmd = commands.CreateSessionCommand(
+            OperatingSystem.IsWindows() ? WindowsIdentity.GetCurrent().Name : Environment.UserName);
         var returnValue = cmd.ExecuteScalar();
         if (returnValue is long newSessionId)
             return (int)newSessionId;

@@ -1157,10 +1157,10 @@ public sealed record SQLiteModelProcessorReportCommands(SqliteConnection databas
       WHERE id = $id;
     """;
       _ = command.Parameters.AddWithValue("$id", id);
-      _ = command.Parameters.AddWithValue("$componentPath", entry.ComponentPath);
-      _ = command.Parameters.AddWithValue("$featureId", entry.FeatureID);
-      _ = command.Parameters.AddWithValue("$featureName", entry.FeatureName);
-      _ = command.Parameters.AddWithValue("$referenceType", entry.ReferenceType);
+      _ = command.Parameters.AddWithValue("$componentPath", (object?)entry.ComponentPath ?? DBNull.Value);
+      _ = command.Parameters.AddWithValue("$featureId", entry.FeatureID.HasValue ? entry.FeatureID.Value : DBNull.Value);
+      _ = command.Parameters.AddWithValue("$featureName", (object?)entry.FeatureName ?? DBNull.Value);
+      _ = command.Parameters.AddWithValue("$referenceType", (object?)entry.ReferenceType ?? DBNull.Value);
       // The matrix is serialized as nested arrays. For example, a 2×2 identity matrix becomes
       // [[1,0],[0,1]].
       _ = command.Parameters.AddWithValue("$transformationMatrix", JsonSerializer.Serialize(entry.TransformationMatrix));

@@ -4,7 +4,7 @@ namespace ReportUtil.Formats;
 
 internal sealed partial class CsvHeaderFile
 {
-    internal const int Version = 1;
+    private const int Version = 1;
 
     /// <summary>
     /// Reads a sidecar as written by <see cref="Write"/>. A malformed sidecar, or one of another

@@ -3,8 +3,10 @@
  * where the command's display asks for one, starts detection and runs the dispatcher until the
  * setup ends, then quits the engine with the model's result.
  */
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO.Packaging;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Threading;
@@ -49,6 +51,7 @@ namespace ZaldeLix
             Dispatcher = Dispatcher.CurrentDispatcher;
             var model = new ZaldeLixModel(this);
             var viewModel = new ZaldeLixViewModel(model);
+            if (!UriParser.IsKnownScheme("pack")) _ = PackUriHelper.UriSchemePack;
             viewModel.BootstrapperPages = BootstrapperCommand.Action == LaunchAction.Uninstall
                 ? CreateUninstallPages(viewModel)
                 : CreateInstallPages(viewModel);

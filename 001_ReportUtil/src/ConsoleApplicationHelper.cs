@@ -57,7 +57,7 @@ namespace ReportUtil
         /// <summary>
         /// Maximum length for paths
         /// </summary>
-        private const int MAX_PATH = 255;
+        private const int MAX_PATH = 260;
 
         /// <summary>
         /// Gets the path of a given windows module
@@ -73,6 +73,12 @@ namespace ReportUtil
                         int nSize);
 
         #endregion
+
+        /// <summary>
+        /// The icon set on the console window; it is kept for the process lifetime, since the
+        /// window goes on using its native handle
+        /// </summary>
+        private static Icon? _consoleIcon;
 
         /// <summary>
         /// Sets an icon to a window (used for setting console (=Windows) icon)
@@ -115,14 +121,13 @@ namespace ReportUtil
                 Assembly assembly = Assembly.GetExecutingAssembly();
                 // The key must match the embedded resource's manifest name exactly, which is the
                 // namespace-qualified file name. A missing resource gives a null stream and the
-                // NotSupportedException below, which the caller has to handle. Both the stream and
-                // the Icon are disposed when the call returns.
+                // NotSupportedException below, which the caller has to handle. The stream is
+                // disposed when the call returns; the Icon is kept in _consoleIcon.
                 using (Stream? iconStream = assembly.GetManifestResourceStream(resourceKey))
                     if (iconStream == null)
                         throw new NotSupportedException("Resource not found: " + resourceKey + " - Please build the project in ReleaseStandalone mode");
                     else
-                        using (var icon = new Icon(iconStream))
-                            SetWindowIcon(icon);
+                        SetWindowIcon(_consoleIcon = new Icon(iconStream));
             }
         }
 

@@ -51,8 +51,9 @@ internal sealed class LogConsole
         if (string.IsNullOrWhiteSpace(fmt))
             return;
         // The "T" long time pattern follows the current culture. Braces in fmt are treated as
-        // format items and filled from args.
-        string msg = DateTime.Now.ToString("T") + @" - " + string.Format(fmt, args) + System.Environment.NewLine;
+        // format items and filled from args only when args are given, so a plain message may
+        // hold braces.
+        string msg = DateTime.Now.ToString("T") + @" - " + (args.Length == 0 ? fmt : string.Format(fmt, args)) + System.Environment.NewLine;
         Task consoleJob = Console.Out.WriteAsync(msg);
         // LogToFileOnly builds its own message with the "F" pattern, so the file line keeps the
         // date and gets its own timestamp, taken a moment after the console one.
@@ -71,7 +72,7 @@ internal sealed class LogConsole
     {
         if (string.IsNullOrWhiteSpace(fmt))
             return;
-        var msg = DateTime.Now.ToString("T") + @" - " + string.Format(fmt, args) + System.Environment.NewLine;
+        var msg = DateTime.Now.ToString("T") + @" - " + (args.Length == 0 ? fmt : string.Format(fmt, args)) + System.Environment.NewLine;
         // The synchronous twin of Log writes to the console first and then appends to the file,
         // both on the calling thread.
         Console.Out.Write(msg);
@@ -88,7 +89,7 @@ internal sealed class LogConsole
     {
         if (string.IsNullOrWhiteSpace(fmt))
             return;
-        string msg = DateTime.Now.ToString("F") + @" - " + string.Format(fmt, args) + System.Environment.NewLine;
+        string msg = DateTime.Now.ToString("F") + @" - " + (args.Length == 0 ? fmt : string.Format(fmt, args)) + System.Environment.NewLine;
         // Each call opens the file, appends to it and closes it, and creates the file if it does
         // not exist yet.
         await File.AppendAllTextAsync(LogFile!, msg);
@@ -103,7 +104,7 @@ internal sealed class LogConsole
     {
         if (string.IsNullOrWhiteSpace(fmt))
             return;
-        var msg = DateTime.Now.ToString("F") + @" - " + string.Format(fmt, args) + System.Environment.NewLine;
+        var msg = DateTime.Now.ToString("F") + @" - " + (args.Length == 0 ? fmt : string.Format(fmt, args)) + System.Environment.NewLine;
         File.AppendAllText(LogFile!, msg);
     }
 

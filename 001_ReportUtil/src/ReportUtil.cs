@@ -98,22 +98,23 @@ public static class Program
     /// </summary>
     private static async Task<int> Main(string[] args)
     {
-        // The exit code shared by all the actions below: 0 for success, 1 for no format, -1 for a
-        // missing input file, -2 for a processing error, -3 for an error escaping a subcommand
-        // action and -4 for a fatal error during setup or parsing.
+        // The exit code shared by all the actions below: 0 for success, 1 for no format or a
+        // command line that does not parse, -1 for a missing input file, -2 for a processing
+        // error, -3 for an error escaping a subcommand action and -4 for a fatal error during
+        // setup or parsing.
         var ret = 0;
         try
         {
+            // This must come before the first LogConsole.Log call, the outer catch's included,
+            // since every file append uses this path; the log ends up in the user profile folder.
+            LogConsole.SetLogFileName("ReportUtil.log");
+
             string version = ConsoleApplicationHelper.GetAssemblyVersion();
             string assemblyName = ConsoleApplicationHelper.GetAssemblyName();
             Console.Title = @"ModelProcessor " + assemblyName + @" " + version;
             // On Windows a missing icon resource throws here, and the outer catch ends the run
             // with -4.
             ConsoleApplicationHelper.SetConsoleIcon("ReportUtil.ReportUtil.ico");
-
-            // This must come before the first LogConsole.Log call, since every file append uses
-            // this path; the log ends up in the user profile folder.
-            LogConsole.SetLogFileName("ReportUtil.log");
     
             var root = new RootCommand("Convert intermediate reports to a desired report format");
 
@@ -293,9 +294,11 @@ public static class Program
             #endregion
 
             // Parsing selects the subcommand, and InvokeAsync runs its action. The exit code comes
-            // from ret, not from InvokeAsync's result.
+            // from ret, unless InvokeAsync fails, as on a parse error or a missing subcommand.
             ParseResult parseResult = root.Parse(args);
-            await parseResult.InvokeAsync(); // invokes the action of the parsed subcommand
+            int invokeResult = await parseResult.InvokeAsync(); // invokes the action of the parsed subcommand
+            if (invokeResult != 0)
+                ret = invokeResult;
         }
         catch (Exception ex)
         {

@@ -154,4 +154,17 @@ public class ProgramTests
         Assert.Equal(expectedExitCode, exitCode);
         Assert.Contains(cause, output);
     }
+
+    [Theory]
+    [InlineData(new[] { "-i", "in{0}.json", "CSV" }, -1, "does not exist: ")]
+    [InlineData(new[] { "-i", "in.json" }, 1, "Usage:")]
+    public void CommandLineEndsWithItsExitCode(string[] args, int expectedExitCode, string output)
+    {
+        using var run = new ReportRun();
+
+        var result = run.Run(args);
+
+        Assert.Equal(expectedExitCode, result.ExitCode);
+        Assert.Contains(output, result.Output);
+    }
 }

@@ -343,12 +343,14 @@ public sealed class PartialReport
             return;
         }
 
-        // A list continues from the row where the previous list began, unless the row keys change.
-        // This lets several list-valued headers fill the same block of rows side by side.
+        // A list continues from the row where the previous list began, unless the row keys change;
+        // then the new row begins the block. This lets several list-valued headers fill the same
+        // block of rows side by side.
         if (_listIndex is null || ShouldStartNewLine(modelName, rowHeaders))
+        {
             _data.Add(new());
-
-        _listIndex ??= _data.Count - 1;
+            _listIndex = _data.Count - 1;
+        }
 
         var listIndex = 0;
         foreach (var cell in cellValue)
@@ -392,10 +394,10 @@ public sealed class PartialReport
         }
 
         // Zip stops at the shorter sequence, so extra or missing labels are ignored in both
-        // directions.
+        // directions. A row written without labels, as AddRow writes it, counts as empty there.
         foreach (var (name, value) in _rowHeaderHeaders.Zip(rowHeaders))
         {
-            var fieldValue = _data[^1][GetHeaderIndex(name)];
+            var fieldValue = _data[^1].ElementAtOrDefault(GetHeaderIndex(name)) ?? "";
             if (!fieldValue.Equals(value, StringComparison.Ordinal))
                 return true;
         }

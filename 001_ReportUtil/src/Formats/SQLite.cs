@@ -1928,6 +1928,7 @@ public sealed class SQLite : AbsReportFormat
 		{
 			throw new Exception("Could not create drawing tables report entry!");
 		}
+		this.latestEntryId = target.Value.entryId;
 
 		IDrawingTablesReportCommands writers = this.database.DrawingTablesCommands;
 
@@ -1949,6 +1950,7 @@ public sealed class SQLite : AbsReportFormat
 		{
 			throw new Exception("Could not create annotations report entry!");
 		}
+		this.latestEntryId = target.Value.entryId;
 
 		IAnnotationsReportCommands writers = this.database.AnnotationsCommands;
 
@@ -1970,6 +1972,7 @@ public sealed class SQLite : AbsReportFormat
 		{
 			throw new Exception("Could not create drawing formats report entry!");
 		}
+		this.latestEntryId = target.Value.entryId;
 
 		IDrawingFormatsReportCommands writers = this.database.DrawingFormatsCommands;
 

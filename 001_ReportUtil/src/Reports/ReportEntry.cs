@@ -145,9 +145,9 @@ public abstract class ReportEntry {
 
       ret.Add(new List<double>(row.GetArrayLength()));
       foreach (JsonElement it in row.EnumerateArray()) {
-        // TryGetDouble fails for any non-number element, so strings, nulls and nested arrays
-        // inside a row all end in the exception below.
-        if (it.TryGetDouble(out var val)) {
+        // Strings, nulls and nested arrays inside a row, on which TryGetDouble would throw, end
+        // in the exception below, as do numbers that fit no double.
+        if (it.ValueKind == JsonValueKind.Number && it.TryGetDouble(out var val)) {
           ret[^1].Add(val);
         } else {
           throw new InvalidJsonException(

@@ -7,7 +7,7 @@ namespace WixToolset.BootstrapperApplicationApi
 
     public enum ActionState { None, Uninstall, Install, Modify, Repair, MinorUpgrade }
 
-    public enum BOOTSTRAPPER_MSI_FILE_VERSIONING { Missing, Older, All }
+    public enum BOOTSTRAPPER_MSI_FILE_VERSIONING { Missing, Older, Equal, All }
 
     public enum BURN_MSI_PROPERTY { None, Install }
 

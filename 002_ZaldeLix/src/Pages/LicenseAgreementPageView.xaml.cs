@@ -53,7 +53,8 @@ namespace ZaldeLix.Pages
                 if (!UriParser.IsKnownScheme("pack")) _ = PackUriHelper.UriSchemePack;
                 
                 if (rtfFile is not null && Application.GetResourceStream(rtfFile) is {} streamResourceInfo)
-                    tr.Load(streamResourceInfo.Stream, DataFormats.Rtf);
+                    using (streamResourceInfo.Stream)
+                        tr.Load(streamResourceInfo.Stream, DataFormats.Rtf);
                 else
                     tr.Load(new MemoryStream(System.Text.Encoding.UTF8.GetBytes($"Missing Resource {rtfFile}")), DataFormats.Text);
                 

@@ -72,9 +72,9 @@ namespace ZaldeLix.Pages
             var requestedReinstallMode = Bootstrapper.Model.Engine.ContainsVariable("REINSTALLMODE") ? Bootstrapper.Model.Engine.GetVariableString("REINSTALLMODE").ToLower():""; 
             if (!string.IsNullOrWhiteSpace(requestedReinstallMode) && (e.Action == ActionState.MinorUpgrade))
             {
-                if (requestedReinstallMode.Contains('e')) e.FileVersioning = BOOTSTRAPPER_MSI_FILE_VERSIONING.Older;
+                if (requestedReinstallMode.Contains('e')) e.FileVersioning = BOOTSTRAPPER_MSI_FILE_VERSIONING.Equal;
                 else if (requestedReinstallMode.Contains('a')) e.FileVersioning = BOOTSTRAPPER_MSI_FILE_VERSIONING.All;
-                else if (requestedReinstallMode.Contains('o')) e.FileVersioning = BOOTSTRAPPER_MSI_FILE_VERSIONING.Missing;
+                else if (requestedReinstallMode.Contains('o')) e.FileVersioning = BOOTSTRAPPER_MSI_FILE_VERSIONING.Older;
 
                 e.ActionMsiProperty = BURN_MSI_PROPERTY.Install;
                 CurrentDebugStatus = $"Detected a minor upgrade of package {e.PackageId} - Set {nameof(e.FileVersioning)} to {e.FileVersioning} according to {nameof(requestedReinstallMode)} of \"{requestedReinstallMode}\"";
@@ -579,7 +579,7 @@ namespace ZaldeLix.Pages
             Bootstrapper.Model?.BootstrapperApplication?.Dispatcher?.Invoke(() =>
             {
                 SetupRunning = true;
-                ProgressPhaseCount = e.PhaseCount;
+                ProgressPhaseCount = Math.Max(e.PhaseCount, 1);
             });
             CurrentDebugStatus = string.Format(Translator.Convert("event_fmt_OnApplyBegin", Bootstrapper),
                                     e.PhaseCount);

@@ -40,9 +40,9 @@ namespace ZaldeLix.Pages
             {
                 case System.Windows.Forms.DialogResult.OK:
                 case System.Windows.Forms.DialogResult.Yes:
-                    // Trailing slashes and backslashes are trimmed, so "C:\Programs\" becomes
-                    // "C:\Programs".
-                    InstallFolder = dlog.SelectedPath.TrimEnd(new[] { '\\', '/' });
+                    // A trailing separator is trimmed except from a root, so "C:\Programs\" becomes
+                    // "C:\Programs" and "C:\" stays.
+                    InstallFolder = System.IO.Path.TrimEndingDirectorySeparator(dlog.SelectedPath);
                     break;
             }
         }

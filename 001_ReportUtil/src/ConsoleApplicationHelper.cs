@@ -92,7 +92,7 @@ namespace ReportUtil
 
             // WM_SETICON with wParam ICON_SMALL (0) replaces the small icon, and lParam carries
             // the icon's native handle.
-            var smallIconResult  = ConsoleApplicationHelper.SendMessage(
+            ConsoleApplicationHelper.SendMessage(
                 consoleWindowHandle,
                 ConsoleApplicationHelper.WM_SETICON,
                 ConsoleApplicationHelper.ICON_SMALL,
@@ -100,7 +100,7 @@ namespace ReportUtil
             );
             // The same message again with ICON_BIG (1), so the larger icon slot is set as well as
             // the small one.
-            var bigIconResult  = ConsoleApplicationHelper.SendMessage(
+            ConsoleApplicationHelper.SendMessage(
                 consoleWindowHandle,
                 ConsoleApplicationHelper.WM_SETICON,
                 ConsoleApplicationHelper.ICON_BIG,

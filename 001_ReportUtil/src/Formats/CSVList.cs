@@ -260,7 +260,7 @@ namespace ReportUtil.Formats
                 entry.ReportKind,
                 IncludeFileNameInReport,
                 false,
-                ["Parameter"]
+                [ParameterReportEntry.PARAM_NAME_COLUMN]
             );
 
             if (entry.ParameterValue is not null)
@@ -329,7 +329,7 @@ namespace ReportUtil.Formats
                 entry.ReportKind,
                 IncludeFileNameInReport,
                 false,
-                ["Dimension"]
+                [DimensionsReportEntry.DIMENSION_NAME_COLUMN]
             );
 
             // A missing name becomes an empty label, so all unnamed dimensions of a model share

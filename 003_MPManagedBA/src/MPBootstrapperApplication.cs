@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media.Imaging;
@@ -11,17 +12,17 @@ namespace MPManagedBA
 {
     class MPBootstrapperApplication : ZaldeLixApplication
     {
-        public static int Main(string[] i)
+        public static int Main(string[] args)
         {
             ManagedBootstrapperApplication.Run(new MPBootstrapperApplication());
             return 0;
         }
 
-        public override System.Collections.ObjectModel.ObservableCollection<BootstrapperPage> CreateInstallPages(ZaldeLixViewModel viewModel)
+        public override ObservableCollection<BootstrapperPage> CreateInstallPages(ZaldeLixViewModel viewModel)
         {
             if (!Engine.ContainsVariable("MPUMode") || Engine.GetVariableNumeric("MPUMode") == 0)
             {
-                return new System.Collections.ObjectModel.ObservableCollection<BootstrapperPage>(new BootstrapperPage[]
+                return new ObservableCollection<BootstrapperPage>(new BootstrapperPage[]
                     {                        
                         new DetectPage(viewModel),
                         new LanguageSelectionPage(viewModel),
@@ -49,7 +50,7 @@ namespace MPManagedBA
                     }));
             }
 
-            return new System.Collections.ObjectModel.ObservableCollection<BootstrapperPage>(new BootstrapperPage[]
+            return new ObservableCollection<BootstrapperPage>(new BootstrapperPage[]
                 {
                     new DetectPage(viewModel),
                     new LanguageSelectionPage(viewModel),
@@ -103,9 +104,9 @@ namespace MPManagedBA
             public string DescriptionKey => _descr;
         }
         
-        public override System.Collections.ObjectModel.ObservableCollection<BootstrapperPage> CreateUninstallPages(ZaldeLixViewModel viewModel)
+        public override ObservableCollection<BootstrapperPage> CreateUninstallPages(ZaldeLixViewModel viewModel)
         {
-            return new System.Collections.ObjectModel.ObservableCollection<BootstrapperPage>(new BootstrapperPage[]
+            return new ObservableCollection<BootstrapperPage>(new BootstrapperPage[]
                 {
                     new DetectPage(viewModel),
                     new LanguageSelectionPage(viewModel),

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
@@ -75,12 +76,12 @@ namespace ZaldeLix
                 case string _:
                     switch (values[1])
                     {
-                        case I18NConverter _:
+                        case I18NConverter translator:
                             switch (values[2])
                             {
                                 case ZaldeLixViewModel vm:
                                     if (values[3] is string title)
-                                        return $"{values[0]} {title} {((I18NConverter)values[1]).Convert(new object[2]
+                                        return $"{values[0]} {title} {translator.Convert(new object[2]
                                         {
                                             "setup_title",
                                             vm,
@@ -105,7 +106,7 @@ namespace ZaldeLix
         {
             switch (value)
             {
-                case System.Collections.Generic.KeyValuePair<string, System.Collections.Generic.Dictionary<string, string>> casted:
+                case KeyValuePair<string, Dictionary<string, string>> casted:
                     {
                         return casted.Value["language_name"];
                     }

@@ -1,13 +1,14 @@
 using System;
+using System.Collections.Generic;
 using ZaldeLix.Pages;
 
 namespace ZaldeLix
 {
     public class Translations
     {
-        public static System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<string, string>> I18Ns = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<string, string>>()
+        public static Dictionary<string, Dictionary<string, string>> I18Ns = new Dictionary<string, Dictionary<string, string>>()
         {
-            { "en", new System.Collections.Generic.Dictionary<string, string>(/*Language: English*/)
+            { "en", new Dictionary<string, string>(/*Language: English*/)
                 {
                     { "language_name", "English" },
 
@@ -139,7 +140,7 @@ namespace ZaldeLix
 
                 }
             },
-  { "de", new System.Collections.Generic.Dictionary<string,string>(/*Language: German*/)
+  { "de", new Dictionary<string,string>(/*Language: German*/)
     {
         { "language_name", "Deutsch" },
 

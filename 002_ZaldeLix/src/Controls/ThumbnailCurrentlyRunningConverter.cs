@@ -15,12 +15,12 @@ namespace ZaldeLix.Controls
             // Expects the page first and the view model second; a missing or mistyped value yields
             // UnsetValue.
             if (values.Length == 0) return DependencyProperty.UnsetValue;
-            if (values[0] is not BootstrapperPage vm) return DependencyProperty.UnsetValue;
+            if (values[0] is not BootstrapperPage page) return DependencyProperty.UnsetValue;
             if (values.Length <= 1) return DependencyProperty.UnsetValue;
             if (values[1] is not ZaldeLixViewModel viewModel) return DependencyProperty.UnsetValue;
             // True only for the page that is CurrentPage; every other page, finished or not, gives
             // false.
-            return vm == viewModel.CurrentPage;
+            return page == viewModel.CurrentPage;
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)

@@ -15,13 +15,13 @@ namespace ZaldeLix.Controls
             // Expects the page first and the view model second; a missing or mistyped value yields
             // UnsetValue.
             if (values.Length == 0) return DependencyProperty.UnsetValue;
-            if (values[0] is not BootstrapperPage vm) return DependencyProperty.UnsetValue;
+            if (values[0] is not BootstrapperPage page) return DependencyProperty.UnsetValue;
             if (values.Length <= 1) return DependencyProperty.UnsetValue;
             if (values[1] is not ZaldeLixViewModel viewModel) return DependencyProperty.UnsetValue;
 
             // Compares list positions: with pages [A, B, C] and C current, A gives 0 < 2, which is
             // true, and C gives 2 < 2, which is false.
-            return viewModel.BootstrapperPages.IndexOf(vm) < viewModel.BootstrapperPages.IndexOf(viewModel.CurrentPage);
+            return viewModel.BootstrapperPages.IndexOf(page) < viewModel.BootstrapperPages.IndexOf(viewModel.CurrentPage);
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)

@@ -1,6 +1,6 @@
 /*
- * Translates a key and, when the text is flagged as formatted, inserts the engine's WixBundleName
- * value into it.
+ * Translates a key and, when a translation is found, inserts the engine's WixBundleName value
+ * into it.
  */
 namespace ZaldeLix.Pages
 {
@@ -8,8 +8,8 @@ namespace ZaldeLix.Pages
     {
         public override string Convert(string i18NKey, ZaldeLixViewModel vm)
         {
-            var text = Convert(i18NKey, vm, out bool isFormatted);
-            if (isFormatted) return string.Format(text, vm.Model.Engine.GetVariableString("WixBundleName"));
+            var text = Convert(i18NKey, vm, out bool foundTranslation);
+            if (foundTranslation) return string.Format(text, vm.Model.Engine.GetVariableString("WixBundleName"));
             else return text;
         }
     }

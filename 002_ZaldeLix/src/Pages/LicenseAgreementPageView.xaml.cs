@@ -46,8 +46,8 @@ namespace ZaldeLix.Pages
                 RichTextBox box = (RichTextBox)obj;
                 Uri rtfFile = GetRtfUri(box);
 
-                var rtb = new FlowDocument();
-                TextRange tr = new TextRange(rtb.ContentStart, rtb.ContentEnd);
+                var document = new FlowDocument();
+                TextRange tr = new TextRange(document.ContentStart, document.ContentEnd);
 
                 //Neccessary for using the Framework Pack Uri format and Application.GetResourceStream
                 if (!UriParser.IsKnownScheme("pack")) _ = PackUriHelper.UriSchemePack;
@@ -58,7 +58,7 @@ namespace ZaldeLix.Pages
                 else
                     tr.Load(new MemoryStream(System.Text.Encoding.UTF8.GetBytes($"Missing Resource {rtfFile}")), DataFormats.Text);
                 
-                box.Document = rtb;
+                box.Document = document;
             }
         });
 

@@ -160,7 +160,7 @@ namespace ZaldeLix.Pages
                     }); // invoke on main thread!
                     if ((e.UIHint & 0xF) == (int)msgBoxButton)
                     {
-                        ((ResultEventArgs)e).Result = (Result)result;
+                        e.Result = (Result)result;
                     }
                     break;
                 default:
@@ -476,7 +476,7 @@ namespace ZaldeLix.Pages
             //Windows Installer: Installiere: image.png, 1
             // File: image.png, Directory: 2: , Size: 168682
     
-            if (!ParseBetween(msiMessage, "File: ", ", Directory: ", out file!))
+            if (!ParseBetween(msiMessage, "File: ", ", Directory: ", out file))
             {
                 if(msiMessage.StartsWith("File: "))
                 {

@@ -9,7 +9,7 @@ namespace ZaldeLix.Pages
 {
     public class StartmenuFolderNamePage : BootstrapperPage
     {
-        private string _startMenuFolderNameName;
+        private string _startMenuFolderName;
 
         public StartmenuFolderNamePage(ZaldeLixViewModel bootstrapper) : base(bootstrapper)
         {
@@ -17,25 +17,25 @@ namespace ZaldeLix.Pages
             // resolves any variable references inside the stored value.
             if (bootstrapper.Model.Engine.ContainsVariable("StartMenuFolderName"))
             {
-                _startMenuFolderNameName = bootstrapper.Model.Engine.GetVariableString("StartMenuFolderName");
-                _startMenuFolderNameName = bootstrapper.Model.Engine.FormatString(_startMenuFolderNameName);
+                _startMenuFolderName = bootstrapper.Model.Engine.GetVariableString("StartMenuFolderName");
+                _startMenuFolderName = bootstrapper.Model.Engine.FormatString(_startMenuFolderName);
             }
-            else _startMenuFolderNameName = "";
+            else _startMenuFolderName = "";
             // Writes the resolved name back with formatted set to false, so the engine keeps the
             // literal text rather than re-expanding it.
-            Bootstrapper.Model.Engine.SetVariableString("StartMenuFolderName", _startMenuFolderNameName, false);
+            Bootstrapper.Model.Engine.SetVariableString("StartMenuFolderName", _startMenuFolderName, false);
         }
 
         public override string NameKey => "page_startmenufolder";
 
         public string StartMenuFolderName
         {
-            get => _startMenuFolderNameName;
+            get => _startMenuFolderName;
             set
             {
                 // An equal value returns early, so no change notification or engine write happens.
-                if (EqualityComparer<string>.Default.Equals(_startMenuFolderNameName, value)) return;
-                SetField(ref _startMenuFolderNameName, value);
+                if (EqualityComparer<string>.Default.Equals(_startMenuFolderName, value)) return;
+                SetField(ref _startMenuFolderName, value);
                 Bootstrapper.Model.Engine.SetVariableString("StartMenuFolderName", value, false);
             }
         }

@@ -27,7 +27,7 @@ namespace ZaldeLix.Pages
         /// </summary>
         void Browse()
         {
-            var dlog = new FolderBrowserDialog()
+            var dialog = new FolderBrowserDialog()
             {
                 ShowNewFolderButton = true,
                 SelectedPath = InstallFolder,
@@ -36,13 +36,13 @@ namespace ZaldeLix.Pages
                 Description = string.Format(Translator.Convert(BrowseTextKey, Bootstrapper), Bootstrapper.ProductTitle),
                 UseDescriptionForTitle = true
             };
-            switch (dlog.ShowDialog())
+            switch (dialog.ShowDialog())
             {
                 case System.Windows.Forms.DialogResult.OK:
                 case System.Windows.Forms.DialogResult.Yes:
                     // A trailing separator is trimmed except from a root, so "C:\Programs\" becomes
                     // "C:\Programs" and "C:\" stays.
-                    InstallFolder = System.IO.Path.TrimEndingDirectorySeparator(dlog.SelectedPath);
+                    InstallFolder = System.IO.Path.TrimEndingDirectorySeparator(dialog.SelectedPath);
                     break;
             }
         }
